@@ -149,14 +149,15 @@ public class fighterControls : MonoBehaviour
 		// Rounds, wins and ko are static and survive the scene reload that NextRound does;
 		// roundFlag and winFlag are per instance and come back true on reload, so each round is
 		// counted once.
-		if (roundFlag && ko && fighterWins < 2 && enemyWins < 2 && round < 3)
+		if (roundFlag && ko && fighterWins < 2 && enemyWins < 2 && round < 4)
 		{
 			// round is raised before the reload, so the new scene's "Round N" box shows the next
 			// number; after the third KO without a 2-win side it reaches 4, the draw case in
-			// OnGUI.
+			// OnGUI, and no fourth round is loaded.
 			round += 1;
 			roundFlag = false;
-			StartCoroutine(NextRound(3));
+			if (round < 4)
+				StartCoroutine(NextRound(3));
 		}
 
 		// winFlag lets only one side score per round, even though the bar stays at or below zero
@@ -221,9 +222,9 @@ public class fighterControls : MonoBehaviour
 
 			if (seconds <= 0) ko = true;
 
-			// Exact comparison with 0 and count together play the death sound once per scene;
-			// count is never reset except by reload.
-			if (enemyHP.transform.localScale.x == 0 && count == 0)
+			// A bar at or below 0 and count together play the death sound once per scene; count is
+			// never reset except by reload.
+			if (enemyHP.transform.localScale.x <= 0 && count == 0)
 			{
 				audio.clip = dead;
 				audio.Play();
@@ -753,7 +754,7 @@ public class fighterControls : MonoBehaviour
 				{
 					// Statics must be reset before the reload or the next match would inherit the
 					// old score.
-					round = 0;
+					round = 1;
 					fighterWins = 0;
 					enemyWins = 0;
 					
@@ -772,7 +773,7 @@ public class fighterControls : MonoBehaviour
 				
 				if (GUI.Button(rematchButtonPos, "Rematch"))
 				{
-					round = 0;
+					round = 1;
 					fighterWins = 0;
 					enemyWins = 0;
 					
@@ -791,7 +792,7 @@ public class fighterControls : MonoBehaviour
 				
 				if (GUI.Button(rematchButtonPos, "Rematch"))
 				{
-					round = 0;
+					round = 1;
 					fighterWins = 0;
 					enemyWins = 0;
 					

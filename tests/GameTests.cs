@@ -287,4 +287,41 @@ public class GameTests
 			Assert.Equal(name == "won" ? "" : name, fighter.CurrentStateOfEnemy());
 		}
 	}
+
+	[Fact]
+	public void ThirdKnockOutWithoutATwoWinSideIsADraw()
+	{
+		Fight();
+		EndRound(null);
+		EndRound("enemyHP");
+		Body("fighterHP").localScale = new Vector3(0, 1, 1);
+		Host.Wait(5);
+		Assert.True(Shows("box", "Draw!!!") && Shows("button", "Rematch") && Shows("button", "Menu"));
+		Assert.Equal(new[] { "main", "main" }, Engine.loaded);
+	}
+
+	[Fact]
+	public void RematchOpensAtRoundOneWithNoWins()
+	{
+		Fight();
+		EndRound("fighterHP");
+		Body("fighterHP").localScale = new Vector3(0, 1, 1);
+		Host.Wait(0.1f);
+		Assert.True(Shows("box", "Computer wins!!!"));
+		Host.Tap("Rematch");
+		Host.Wait(0.1f);
+		Assert.True(Shows("box", "Round 1"));
+		Assert.Equal(0, fighterControls.fighterWins + fighterControls.enemyWins);
+	}
+
+	[Fact]
+	public void EnemyDeathSoundPlaysOnceWhenTheBarPassesZero()
+	{
+		Fight();
+		Body("fighter").position = new Vector3(-1, -2, 0);
+		Body("enemyHP").localScale = new Vector3(0.04f, 1, 1);
+		Host.Tap("kickButton");
+		Host.Wait(1);
+		Assert.Equal(new[] { "kick", "dead" }, Engine.played);
+	}
 }
