@@ -8,11 +8,11 @@ public class controls : MonoBehaviour
 {
 	public GUISkin skin;
 
-	private string an;
+	private string instructions;
 
 	public controls()
 	{
-		an = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("\n-Swipe right to move right.\n", "-Swipe left to move left.\n"), "-Swipe down to sit. Swipe up to stand.\n"), "-Swipe up while standing to jump.\n"), "-Press the punch button to punch.\n"), "-Press the kick button to kick.");
+		instructions = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("\n-Swipe right to move right.\n", "-Swipe left to move left.\n"), "-Swipe down to sit. Swipe up to stand.\n"), "-Swipe up while standing to jump.\n"), "-Press the punch button to punch.\n"), "-Press the kick button to kick.");
 	}
 
 	public virtual void Start()
@@ -33,7 +33,7 @@ public class controls : MonoBehaviour
 		// GUI.skin is shared state, so it is set again on every OnGUI call before drawing; a null
 		// skin field falls back to Unity's default look.
 		GUI.skin = skin;
-		GUI.Label(new Rect(0f, 0f, Screen.width, Screen.height), an);
+		GUI.Label(new Rect(0f, 0f, Screen.width, Screen.height), instructions);
 	}
 
 	public virtual void Main()
