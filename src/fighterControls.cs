@@ -282,9 +282,9 @@ public class fighterControls : MonoBehaviour
 			}
 
 
-			// At 0.05 or less at most one kick is left; hit flags are cleared so the enemy's final
+			// At kickDmg or less at most one kick is left; hit flags are cleared so the enemy's final
 			// animation is not a hit reaction.
-			if (enemyHP.transform.localScale.x <= 0.05f)
+			if (enemyHP.transform.localScale.x <= kickDmg)
 			{
 				enemyAnim.SetBool("isHit", false);
 				enemyAnim.SetBool("isLowHit", false);
